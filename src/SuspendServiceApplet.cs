@@ -549,6 +549,11 @@ namespace Welririx.Billing
 						hasValidSetup = false;
 						res += this.DisplayMessage(m_INVALIDADJUSTMENTTYPECODE, CmdShowMessageBox.MessageBoxType.Information, m_CREDITLINEITEMEditBox);
 					}
+					// A typed code takes the key of the setup it names.
+					foreach (LineItemSetup found in setupColl)
+					{
+						suspendServiceSetup.CreditAdjustmentTypeSetup.LineItemSetupKey = found.LineItemSetupKey;
+					}
 
 				}
 			}
@@ -573,6 +578,10 @@ namespace Welririx.Billing
 					{
 						hasValidSetup = false;
 						res += this.DisplayMessage(m_INVALIDADJUSTMENTTYPECODE, CmdShowMessageBox.MessageBoxType.Information, "ebDebitLineItenAdjstType");
+					}
+					foreach (LineItemSetup found in setupColl)
+					{
+						suspendServiceSetup.DebitAdjustmentTypeSetup.LineItemSetupKey = found.LineItemSetupKey;
 					}
 				}
 			}
