@@ -382,7 +382,7 @@ namespace Welririx.Billing
 
 						// A setup key above 1 is treated as an existing record and updated. A key
 						// of 1 or below is added as a new record.
-						res += (serviceSetup.SuspendServiceSetupKeyKey>1)? serviceSetup.Update():serviceSetup.Add();
+						res += (serviceSetup.SuspendServiceSetupKey>1)? serviceSetup.Update():serviceSetup.Add();
 
 						if  (res.IsSuccess == true)
 						{

@@ -26,7 +26,7 @@ namespace Welririx.Billing
 		/// <summary>
 		/// The stored key; 1 or below while the setup is not stored
 		/// </summary>
-		int SuspendServiceSetupKeyKey { get; }
+		int SuspendServiceSetupKey { get; }
 
 		/// <summary>
 		/// Stores the setup as a new one and sets its key
@@ -58,7 +58,7 @@ namespace Welririx.Billing
 		public LineItemSetup DebitAdjustmentTypeSetup { get; } = new LineItemSetup();
 
 		/// <inheritdoc/>
-		public int SuspendServiceSetupKeyKey { get; set; }
+		public int SuspendServiceSetupKey { get; set; }
 
 		#endregion
 
@@ -69,7 +69,7 @@ namespace Welririx.Billing
 		{
 			Result res = Result.Success;
 
-			SuspendServiceSetupKeyKey = Convert.ToInt32(Execute("INSERT INTO SuspendServiceSetup"
+			SuspendServiceSetupKey = Convert.ToInt32(Execute("INSERT INTO SuspendServiceSetup"
 				+ " (CreditLineItemSetupKey, DebitLineItemSetupKey) VALUES (@credit, @debit);"
 				+ " SELECT last_insert_rowid()"));
 
@@ -92,7 +92,7 @@ namespace Welririx.Billing
 		{
 			Result res = Result.Success;
 
-			SuspendServiceSetupKeyKey = p_other.SuspendServiceSetupKeyKey;
+			SuspendServiceSetupKey = p_other.SuspendServiceSetupKey;
 			CreditAdjustmentTypeSetup.Code = p_other.CreditAdjustmentTypeSetup.Code;
 			CreditAdjustmentTypeSetup.LineItemSetupKey = p_other.CreditAdjustmentTypeSetup.LineItemSetupKey;
 			DebitAdjustmentTypeSetup.Code = p_other.DebitAdjustmentTypeSetup.Code;
@@ -113,7 +113,7 @@ namespace Welririx.Billing
 			using (SqliteConnection connection = RemoteStorage.Open())
 			using (SqliteCommand command = new SqliteCommand(p_sql, connection))
 			{
-				command.Parameters.AddWithValue("@key", SuspendServiceSetupKeyKey);
+				command.Parameters.AddWithValue("@key", SuspendServiceSetupKey);
 				command.Parameters.AddWithValue("@credit", CreditAdjustmentTypeSetup.LineItemSetupKey);
 				command.Parameters.AddWithValue("@debit", DebitAdjustmentTypeSetup.LineItemSetupKey);
 				return command.ExecuteScalar();
@@ -156,7 +156,7 @@ namespace Welririx.Billing
 			{
 				while (reader.Read())
 				{
-					SuspendServiceSetup setup = new SuspendServiceSetup { SuspendServiceSetupKeyKey = reader.GetInt32(0) };
+					SuspendServiceSetup setup = new SuspendServiceSetup { SuspendServiceSetupKey = reader.GetInt32(0) };
 					setup.CreditAdjustmentTypeSetup.LineItemSetupKey = reader.GetInt32(1);
 					setup.CreditAdjustmentTypeSetup.Code = reader.GetString(2);
 					setup.DebitAdjustmentTypeSetup.LineItemSetupKey = reader.GetInt32(3);

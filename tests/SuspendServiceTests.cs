@@ -67,7 +67,7 @@ public class SuspendServiceTests : IDisposable
 
 		Assert.IsType<SuspendService>(applet.Page);
 		Assert.Equal("Suspend Service Setup", applet.TabTitle);
-		Assert.Equal(2, Setup(applet).SuspendServiceSetupKeyKey);
+		Assert.Equal(2, Setup(applet).SuspendServiceSetupKey);
 		Assert.Equal("CR2", Setup(applet).CreditAdjustmentTypeSetup.Code);
 		Assert.Equal("DR2", Setup(applet).DebitAdjustmentTypeSetup.Code);
 	}
