@@ -80,7 +80,7 @@ namespace Welririx.Billing
 		/// <summary>
 		/// AdjustmentType applet moniker.
 		/// </summary>
-		private const string         m_ADJUSTMENTYPESEARCHApplet          = "Welririx.Billing.LineItemSearchApplet";
+		private const string         m_ADJUSTMENTTYPESEARCHApplet        = "Welririx.Billing.LineItemSearchApplet";
 		/// <summary>
 		/// Page that stores and displays the adjustment types for the credit and debit acount types
 		/// </summary>
@@ -223,7 +223,7 @@ namespace Welririx.Billing
 				// "CR" restricts the search popup to credit adjustment types. The current code is
 				// passed so the popup can open from it. The credit close handler receives the
 				// selection.
-				res += CallChildApplet(m_ADJUSTMENTYPESEARCHApplet,
+				res += CallChildApplet(m_ADJUSTMENTTYPESEARCHApplet,
 					new EventDelegate(this.OnCloseCreditAdjustmentTypePopup),
 					serviceSetup.CreditAdjustmentTypeSetup.Code, false, "CR", BillingFamily.Billing);
 
@@ -253,7 +253,7 @@ namespace Welririx.Billing
 			{
 				// "DR" restricts the search popup to debit adjustment types. The debit close
 				// handler receives the selection.
-				res += CallChildApplet(m_ADJUSTMENTYPESEARCHApplet,
+				res += CallChildApplet(m_ADJUSTMENTTYPESEARCHApplet,
 					new EventDelegate(this.OnCloseDebitAdjustmentTypePopup),
 					serviceSetup.DebitAdjustmentTypeSetup.Code, false, "DR", BillingFamily.Billing);
 
